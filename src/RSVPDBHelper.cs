@@ -193,7 +193,7 @@ namespace RSVP
 
         /// <summary>
         /// Returns the scalar from spGetTempCount for one template id. On failure it returns 0, and
-        /// the ErrorLog text on failure begins with "DB_StoreRSVPEventTempId".
+        /// the ErrorLog text on failure begins with "DB_GetRSVPEventTempCount".
         /// </summary>
         public int GetRSVPEventTempCount(int vTempId)
         {
@@ -213,7 +213,7 @@ namespace RSVP
             catch (Exception e)
             {
                 cErrorFlag = true;
-                cErrorLog = "DB_StoreRSVPEventTempId :" + e.Message;
+                cErrorLog = "DB_GetRSVPEventTempCount :" + e.Message;
                 return 0;
             }
         }
@@ -643,8 +643,7 @@ namespace RSVP
             catch (Exception e)
             {
                 cErrorFlag = true;
-                // The prefix on failure is "DB_StoreOccGuestNonUser", not this method's name.
-                cErrorLog = "DB_StoreOccGuestNonUser: " + e.Message;
+                cErrorLog = "DB_StoreOccGuestMaster: " + e.Message;
                 return false;
             }
         }
@@ -757,7 +756,7 @@ namespace RSVP
 
         /// <summary>
         /// Returns the type value of one template. On failure it returns 0, with ErrorLog prefixed
-        /// "DB_GetRSVPTempId".
+        /// "DB_GetRSVPTempType".
         /// </summary>
         public int GetRSVPTempType(int TempId)
         {
@@ -778,7 +777,7 @@ namespace RSVP
             catch (Exception e)
             {
                 cErrorFlag = true;
-                cErrorLog = "DB_GetRSVPTempId :" + e.Message;
+                cErrorLog = "DB_GetRSVPTempType :" + e.Message;
                 return 0;
             }
         }

@@ -711,7 +711,7 @@ namespace RSVP
                             {
                                 vGuestName = Convert.ToString(dr["FirstName"]) + " " + Convert.ToString(dr["LastName"]);
                             }
-                            vSelecttemaplate_text = vSelecttemaplate_text.Replace("[[GuestName]]", vGuestName);
+                            string vGuestText = vSelecttemaplate_text.Replace("[[GuestName]]", vGuestName);
                             String[] vArrOccId = vOccIds.Split(',');
                             for (int j = 0; j < vArrOccId.Length; j++)
                             {
@@ -759,7 +759,7 @@ namespace RSVP
                                     }
                                   
                                         string vMessage = string.Empty;                                       
-                                        vMessage = vSelecttemaplate_text;
+                                        vMessage = vGuestText;
                                         if (vTempType == 1)
                                         {
                                             Int32 vCompCount = ocRSVP.GetGuestCompCount(vGuestId, vOccId);
@@ -772,7 +772,7 @@ namespace RSVP
                                             }
                                             if (vCompCount != 0)
                                             {
-                                                vMessage = vSelecttemaplate_text + " Don't forget to add " + vCompCount + " companions with you.";
+                                                vMessage = vGuestText + " Don't forget to add " + vCompCount + " companions with you.";
                                             }
                                         }
                                         var lastChar = vMessage[vMessage.Length - 1];
@@ -1460,7 +1460,7 @@ namespace RSVP
                                         {
                                             vGuestName = Convert.ToString(dr2["FirstName"]) + " " + Convert.ToString(dr2["LastName"]);
                                         }
-                                        vMessage = vMessage.Replace("[[GuestName]]", vGuestName);
+                                        string vGuestMessage = vMessage.Replace("[[GuestName]]", vGuestName);
 
                                         foreach (DataRow dr3 in ldOcc.Rows)
                                         {
@@ -1508,7 +1508,7 @@ namespace RSVP
                                                         }
                                                     }
                                                     string vMessage1 = string.Empty;
-                                                    vMessage1 = vMessage;
+                                                    vMessage1 = vGuestMessage;
                                                     if (vTempType == 1)
                                                     {
 
@@ -1522,7 +1522,7 @@ namespace RSVP
                                                         }
                                                         if (vCompCount != 0)
                                                         {
-                                                            vMessage1 = vMessage + " Don't forget to add " + vCompCount + " companions in " + Occname + " with you.";
+                                                            vMessage1 = vGuestMessage + " Don't forget to add " + vCompCount + " companions in " + Occname + " with you.";
                                                         }                                                       
                                                     }
                                                     
@@ -1775,7 +1775,7 @@ namespace RSVP
                                                 {
                                                     vGuestName = Convert.ToString(dr2["FirstName"]) + " " + Convert.ToString(dr2["LastName"]);
                                                 }
-                                                vMessage = vMessage.Replace("[[GuestName]]", vGuestName);
+                                                string vGuestMessage = vMessage.Replace("[[GuestName]]", vGuestName);
 
                                                 int vENotiStatus = ocRSVP.CheckUserRSVPNoti(vGuestId);
                                                 if (vENotiStatus == 0)
@@ -1796,7 +1796,7 @@ namespace RSVP
                                                     String vUserToken = string.Empty;
                                                     String RSVPStatus = string.Empty;
                                                     var vTransDetails = new Dictionary<string, object>();
-                                                    vTransDetails.Add("Message", vMessage);
+                                                    vTransDetails.Add("Message", vGuestMessage);
                                                     string Pushresponse = giveJson(vTransDetails);
                                                     foreach (DataRow dr4 in ldToken.Rows)
                                                     {
@@ -1857,11 +1857,11 @@ namespace RSVP
                                                 {
                                                     if (vIndivOccFlag == 1)//individual occ time
                                                     {
-                                                        bool Flagmail = ocGuest.MailRSVP(vEmail, "Invite", vMessage);
+                                                        bool Flagmail = ocGuest.MailRSVP(vEmail, "Invite", vGuestMessage);
                                                     }
                                                     else//reminder occ time
                                                     {
-                                                        bool Flagmail = ocGuest.MailRSVP(vEmail, "Reminder", vMessage);
+                                                        bool Flagmail = ocGuest.MailRSVP(vEmail, "Reminder", vGuestMessage);
                                                     }
                                                 }
                                             }
