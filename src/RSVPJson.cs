@@ -131,7 +131,7 @@ namespace RSVP
                     nn.Add("SendTime", NSendTime);
                     String strFormatedDate = HumanisedDate(NSendTime);
                     nn.Add("NewSendDate", strFormatedDate);                    
-                    nn.Add("NewSendTime", Convert.ToDateTime(NSendTime).ToString("hh:mm"));
+                    nn.Add("NewSendTime", Convert.ToDateTime(NSendTime).ToString("hh:mm tt"));
                     Playerdetail.Add(nn);
                 }
                 var TemplateReturn = new Dictionary<string, Object>();
@@ -696,10 +696,10 @@ namespace RSVP
 
                     if (vGuestIds != string.Empty)
                     {
-                        bool Flag=false;
                         String[] vArrGuestId = vGuestIds.Split(',');
                         for (int i = 0; i < vArrGuestId.Length; i++)
                         {
+                            bool Flag=false;
                             Int32 vGuestId = Convert.ToInt32(vArrGuestId[i]);
                             DataTable ldGuest = ocRSVP.GetEventUserName(vGuestId, vEventId);
                             if (ldGuest == null)
@@ -712,7 +712,7 @@ namespace RSVP
                                 vGuestName = Convert.ToString(dr["FirstName"]) + " " + Convert.ToString(dr["LastName"]);
                             }
                             string vGuestText = vSelecttemaplate_text.Replace("[[GuestName]]", vGuestName);
-                            String[] vArrOccId = vOccIds.Split(',');
+                            String[] vArrOccId = vOccIds.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                             for (int j = 0; j < vArrOccId.Length; j++)
                             {
                                 Int32 vOccId = Convert.ToInt32(vArrOccId[j]);
@@ -731,9 +731,9 @@ namespace RSVP
                                         Boolean StoreStatus = ocRSVP.StoreOccGuestMaster(vOccId, vGuestId, 0, 0, 0, vUserId, vCreatedDate);
                                         if (StoreStatus == false)
                                         {
-                                            if (ocGuest.ErrorFlag)
+                                            if (ocRSVP.ErrorFlag)
                                             {
-                                                throw new Exception(ocGuest.ErrorLog);
+                                                throw new Exception(ocRSVP.ErrorLog);
                                             }
                                         }
                                     }
@@ -889,7 +889,7 @@ namespace RSVP
                                                             }
                                                             else
                                                             {
-                                                                if (vFlag==2)//only send once for update RSVP
+                                                                if (vFlag==2)//only send once per guest for update RSVP
                                                                 {
                                                                     Flag = true;
                                                                 }
@@ -1482,9 +1482,9 @@ namespace RSVP
                                                     Boolean StoreStatus = ocRSVP.StoreOccGuestMaster(vOccId, vGuestId, 0, 0, 0, 0, StoreTime);
                                                     if (StoreStatus == false)
                                                     {
-                                                        if (ocGuest.ErrorFlag)
+                                                        if (ocRSVP.ErrorFlag)
                                                         {
-                                                            throw new Exception(ocGuest.ErrorLog);
+                                                            throw new Exception(ocRSVP.ErrorLog);
                                                         }
                                                     }
                                                 }

@@ -31,6 +31,19 @@ namespace RSVP.Tests
         }
 
         [Fact]
+        public void RSVPEntryPoint_SendNowAsUpdate_ReachesEveryGuest_AndTakesNoOccasions()
+        {
+            string vAnswer = Rsvp.RSVPEntryPoint(Schedule(("status", "3"), ("from_date", Today), ("to_date", Today), ("OccIds", "1")), 1, 1, 0, 2, Fixture.KeyFile);
+
+            Assert.Equal("1", (string)JObject.Parse(vAnswer)["success"]);
+            Assert.Single(Pushes());
+            Assert.Equal(new[] { "alice@example.com", "bob@example.com", "carol@example.com" }, Mails().Select(m => m.To).OrderBy(t => t));
+
+            int vId = Store(("status", "3"), ("from_date", Today), ("to_date", Today), ("OccIds", ""));
+            Assert.Single(Query("SELECT Id FROM RSVPSchNotificationLog WHERE RSVPSch_Id = @p0", vId));
+        }
+
+        [Fact]
         public void SendRSVPNotification_SendsADueDailySchedule()
         {
             int vId = Store(("from_date", Today), ("to_date", Today), ("time", "00:00"), ("OccIds", "1"));
