@@ -378,9 +378,9 @@ namespace RSVP
             {
                 ClearErrors();
                 DateTime vCreatedDate = DateTime.Now;
-                JsonObject UpdateRSVPResponse = Jayrock.Json.Conversion.JsonConvert.Import<JsonObject>(vRSVPJson);
-                String vGuestIds = Convert.ToString(((Object)UpdateRSVPResponse["GuestIds"]).ToString());
-                String vOccIds = Convert.ToString(((Object)UpdateRSVPResponse["OccIds"]).ToString());
+                JsonObject UpdateRSVPResponse = JsonConvert.Import<JsonObject>(vRSVPJson);
+                String vGuestIds = UpdateRSVPResponse["GuestIds"].ToString();
+                String vOccIds = UpdateRSVPResponse["OccIds"].ToString();
 
                 bool RSDel = ocRSVP.DeleteRSVPSchduleOccAll(vRSVPSchId);
                 if (RSDel == false)
@@ -503,21 +503,21 @@ namespace RSVP
                 if (vFlag == 2)
                 {
                     DateTime vCreatedDate = DateTime.Now;
-                    JsonObject UpdateRSVPResponse = Jayrock.Json.Conversion.JsonConvert.Import<JsonObject>(vRSVPJson);
-                    String vGuestStatus = Convert.ToString(((Object)UpdateRSVPResponse["Guest_status"]).ToString());
-                    String vTemplateSend = Convert.ToString(((Object)UpdateRSVPResponse["template_send"]).ToString());
-                    String vStatus = Convert.ToString(((Object)UpdateRSVPResponse["status"]).ToString());
-                    String vFromDate = Convert.ToString(((Object)UpdateRSVPResponse["from_date"]).ToString());
-                    String vToDate = Convert.ToString(((Object)UpdateRSVPResponse["to_date"]).ToString());
-                    String vTime = Convert.ToString(((Object)UpdateRSVPResponse["time"]).ToString());
-                    String vMonday = Convert.ToString(((Object)UpdateRSVPResponse["Monday"]).ToString());
-                    String vTuesday = Convert.ToString(((Object)UpdateRSVPResponse["TuesDay"]).ToString());
-                    String vWednesday = Convert.ToString(((Object)UpdateRSVPResponse["Wednesday"]).ToString());
-                    String vThursday = Convert.ToString(((Object)UpdateRSVPResponse["Thursday"]).ToString());
-                    String vFriday = Convert.ToString(((Object)UpdateRSVPResponse["Friday"]).ToString());
-                    String vSaturday = Convert.ToString(((Object)UpdateRSVPResponse["Saturday"]).ToString());
-                    String vSunday = Convert.ToString(((Object)UpdateRSVPResponse["Sunday"]).ToString());
-                    String vIndivOccFlag = Convert.ToString(((Object)UpdateRSVPResponse["Occ_guest_flag"]).ToString());                 
+                    JsonObject UpdateRSVPResponse = JsonConvert.Import<JsonObject>(vRSVPJson);
+                    String vGuestStatus = UpdateRSVPResponse["Guest_status"].ToString();
+                    String vTemplateSend = UpdateRSVPResponse["template_send"].ToString();
+                    String vStatus = UpdateRSVPResponse["status"].ToString();
+                    String vFromDate = UpdateRSVPResponse["from_date"].ToString();
+                    String vToDate = UpdateRSVPResponse["to_date"].ToString();
+                    String vTime = UpdateRSVPResponse["time"].ToString();
+                    String vMonday = UpdateRSVPResponse["Monday"].ToString();
+                    String vTuesday = UpdateRSVPResponse["TuesDay"].ToString();
+                    String vWednesday = UpdateRSVPResponse["Wednesday"].ToString();
+                    String vThursday = UpdateRSVPResponse["Thursday"].ToString();
+                    String vFriday = UpdateRSVPResponse["Friday"].ToString();
+                    String vSaturday = UpdateRSVPResponse["Saturday"].ToString();
+                    String vSunday = UpdateRSVPResponse["Sunday"].ToString();
+                    String vIndivOccFlag = UpdateRSVPResponse["Occ_guest_flag"].ToString();                 
                    
                     DateTime vUpdateFromDate = ocCommon.StoreDate(vFromDate);
                     DateTime vUpdateToDate = ocCommon.StoreDate(vToDate);
@@ -572,25 +572,25 @@ namespace RSVP
                     }
                 }
                 DateTime vCreatedDate = DateTime.Now;
-                JsonObject oCreateRSVPResponse = Jayrock.Json.Conversion.JsonConvert.Import<JsonObject>(vRSVPJson);
-                String vGuestIds = Convert.ToString(((Object)oCreateRSVPResponse["GuestIds"]).ToString());
-                String vOccIds = Convert.ToString(((Object)oCreateRSVPResponse["OccIds"]).ToString());
-                String vGuestStatus = Convert.ToString(((Object)oCreateRSVPResponse["Guest_status"]).ToString());
-                String vTemplateSend = Convert.ToString(((Object)oCreateRSVPResponse["template_send"]).ToString());
-                Int32 vSelecttemplate_id = Convert.ToInt32(((Object)oCreateRSVPResponse["Selecttemplate_id"]).ToString());
-                String vSelecttemaplate_text = Convert.ToString(((Object)oCreateRSVPResponse["Selecttemaplate_text"]).ToString());
-                String vStatus = Convert.ToString(((Object)oCreateRSVPResponse["status"]).ToString());
-                String vFromDate = Convert.ToString(((Object)oCreateRSVPResponse["from_date"]).ToString());
-                String vToDate = Convert.ToString(((Object)oCreateRSVPResponse["to_date"]).ToString());
-                String vTime = Convert.ToString(((Object)oCreateRSVPResponse["time"]).ToString());
-                String vMonday = Convert.ToString(((Object)oCreateRSVPResponse["Monday"]).ToString());
-                String vTuesday = Convert.ToString(((Object)oCreateRSVPResponse["TuesDay"]).ToString());
-                String vWednesday = Convert.ToString(((Object)oCreateRSVPResponse["Wednesday"]).ToString());
-                String vThursday = Convert.ToString(((Object)oCreateRSVPResponse["Thursday"]).ToString());
-                String vFriday = Convert.ToString(((Object)oCreateRSVPResponse["Friday"]).ToString());
-                String vSaturday = Convert.ToString(((Object)oCreateRSVPResponse["Saturday"]).ToString());
-                String vSunday = Convert.ToString(((Object)oCreateRSVPResponse["Sunday"]).ToString());
-                String vIndivOccFlag = Convert.ToString(((Object)oCreateRSVPResponse["Occ_guest_flag"]).ToString());                
+                JsonObject oCreateRSVPResponse = JsonConvert.Import<JsonObject>(vRSVPJson);
+                String vGuestIds = oCreateRSVPResponse["GuestIds"].ToString();
+                String vOccIds = oCreateRSVPResponse["OccIds"].ToString();
+                String vGuestStatus = oCreateRSVPResponse["Guest_status"].ToString();
+                String vTemplateSend = oCreateRSVPResponse["template_send"].ToString();
+                Int32 vSelecttemplate_id = Convert.ToInt32(oCreateRSVPResponse["Selecttemplate_id"].ToString());
+                String vSelecttemaplate_text = oCreateRSVPResponse["Selecttemaplate_text"].ToString();
+                String vStatus = oCreateRSVPResponse["status"].ToString();
+                String vFromDate = oCreateRSVPResponse["from_date"].ToString();
+                String vToDate = oCreateRSVPResponse["to_date"].ToString();
+                String vTime = oCreateRSVPResponse["time"].ToString();
+                String vMonday = oCreateRSVPResponse["Monday"].ToString();
+                String vTuesday = oCreateRSVPResponse["TuesDay"].ToString();
+                String vWednesday = oCreateRSVPResponse["Wednesday"].ToString();
+                String vThursday = oCreateRSVPResponse["Thursday"].ToString();
+                String vFriday = oCreateRSVPResponse["Friday"].ToString();
+                String vSaturday = oCreateRSVPResponse["Saturday"].ToString();
+                String vSunday = oCreateRSVPResponse["Sunday"].ToString();
+                String vIndivOccFlag = oCreateRSVPResponse["Occ_guest_flag"].ToString();                
 
                 DateTime vFromDateS = ocCommon.StoreDate(vFromDate);
                 DateTime vToDateS = ocCommon.StoreDate(vToDate);
