@@ -631,9 +631,7 @@ namespace RSVP
                 param[5].Value = vCreatedBy;
 
                 param[6] = new SqlParameter("@CreatedOn", SqlDbType.DateTime);
-                // vCreateDate is already a DateTime, so Convert.ToDateTime passes it through
-                // unchanged before it is formatted.
-                param[6].Value = Convert.ToDateTime(vCreateDate).ToString("yyyy-MM-dd HH:mm:ss");
+                param[6].Value = vCreateDate.ToString("yyyy-MM-dd HH:mm:ss");
 
 
                 ocSql.ExecuteNonQuery(ocSql.connString(), CommandType.StoredProcedure, SPName, param);

@@ -56,7 +56,7 @@ namespace RSVP
         {
             String ending;
 
-            switch ((Int32)date.Day)
+            switch (date.Day)
             {
                 case 1:
                 case 21:
@@ -131,7 +131,7 @@ namespace RSVP
                     nn.Add("SendTime", NSendTime);
                     String strFormatedDate = HumanisedDate(NSendTime);
                     nn.Add("NewSendDate", strFormatedDate);                    
-                    nn.Add("NewSendTime", Convert.ToDateTime(NSendTime).ToString("hh:mm tt"));
+                    nn.Add("NewSendTime", NSendTime.ToString("hh:mm tt"));
                     Playerdetail.Add(nn);
                 }
                 var TemplateReturn = new Dictionary<string, Object>();
@@ -229,7 +229,7 @@ namespace RSVP
                     vText = Convert.ToString(dr["RSVPTemplate"]).Replace("[[BrideName]]", vBride);
                     vText = vText.Replace("[[GroomName]]", vGroom);
                     nn.Add("TemplateId", Convert.ToString(dr["TemplateId"]));
-                    nn.Add("RSVPTemplate", vText.ToString());
+                    nn.Add("RSVPTemplate", vText);
                     vEventTemp.Add(nn);                    
                 }                
                 
@@ -823,7 +823,7 @@ namespace RSVP
                                                 string RSVPStatus="";
                                                 if (vIndivOccFlag == "1")//sending individual occurance
                                                 {
-                                                    RSVPStatus = ocGuest.JsonForSendNotification(vEventId, Pushresponse, Convert.ToInt32(vGuestId), "Invite", vOccId);
+                                                    RSVPStatus = ocGuest.JsonForSendNotification(vEventId, Pushresponse, vGuestId, "Invite", vOccId);
                                                     if (RSVPStatus == null)
                                                     {
                                                         if (ocGuest.ErrorFlag)
@@ -834,7 +834,7 @@ namespace RSVP
                                                 }
                                                 else
                                                 {
-                                                    RSVPStatus = ocGuest.JsonForSendNotification(vEventId, Pushresponse, Convert.ToInt32(vGuestId), "Reminder", 0);
+                                                    RSVPStatus = ocGuest.JsonForSendNotification(vEventId, Pushresponse, vGuestId, "Reminder", 0);
                                                     if (RSVPStatus == null)
                                                     {
                                                         if (ocGuest.ErrorFlag)
@@ -1004,12 +1004,12 @@ namespace RSVP
                       
                         nn = new Dictionary<string, object>();
 
-                        nn.Add("RSVPSchId", Convert.ToInt32(vRSVPSchId));
-                        nn.Add("ScheduleType", Convert.ToInt32(vSchType));
-                        nn.Add("FromDate", Convert.ToDateTime(vFromDate).ToString("dd-MM-yyyy"));
-                        nn.Add("ToDate", Convert.ToDateTime(vToDate).ToString("dd-MM-yyyy"));
-                        nn.Add("NewFromDate", Convert.ToDateTime(vFromDate).ToString("dd/MM/yyyy"));
-                        nn.Add("NewToDate", Convert.ToDateTime(vToDate).ToString("dd/MM/yyyy"));
+                        nn.Add("RSVPSchId", vRSVPSchId);
+                        nn.Add("ScheduleType", vSchType);
+                        nn.Add("FromDate", vFromDate.ToString("dd-MM-yyyy"));
+                        nn.Add("ToDate", vToDate.ToString("dd-MM-yyyy"));
+                        nn.Add("NewFromDate", vFromDate.ToString("dd/MM/yyyy"));
+                        nn.Add("NewToDate", vToDate.ToString("dd/MM/yyyy"));
                         nn.Add("Sunday", Convert.ToString(vSunday));
                         nn.Add("Monday", Convert.ToString(vMonday));
                         nn.Add("Tuesday", Convert.ToString(vTuesday));
@@ -1020,8 +1020,8 @@ namespace RSVP
                         nn.Add("OccGuestFlag", Convert.ToString(vIndivOccFlag));
                         nn.Add("SendMsgFlag", Convert.ToString(vSendMsgFlag));
                         nn.Add("GuestType", Convert.ToString(vGuestType));
-                        nn.Add("RSVPTime", Convert.ToDateTime(vRSVPTime).ToString("HH:mm"));
-                        nn.Add("NewRSVPTime", Convert.ToDateTime(vRSVPTime).ToString("hh:mm tt"));
+                        nn.Add("RSVPTime", vRSVPTime.ToString("HH:mm"));
+                        nn.Add("NewRSVPTime", vRSVPTime.ToString("hh:mm tt"));
                         RSVPs.Add(nn);
                     }
                 }
@@ -1135,10 +1135,10 @@ namespace RSVP
                         DateTime vRSVPTime = Convert.ToDateTime(dr["RSVPTime"]);
                         nn = new Dictionary<string, object>();
 
-                        nn.Add("RSVPSchId", Convert.ToInt32(vRSVPSchId));
-                        nn.Add("ScheduleType", Convert.ToInt32(vSchType));
-                        nn.Add("FromDate", Convert.ToDateTime(vFromDate).ToString("dd-MM-yyyy"));
-                        nn.Add("ToDate", Convert.ToDateTime(vToDate).ToString("dd-MM-yyyy"));
+                        nn.Add("RSVPSchId", vRSVPSchId);
+                        nn.Add("ScheduleType", vSchType);
+                        nn.Add("FromDate", vFromDate.ToString("dd-MM-yyyy"));
+                        nn.Add("ToDate", vToDate.ToString("dd-MM-yyyy"));
                         nn.Add("Sunday", Convert.ToString(vSunday));
                         nn.Add("Monday", Convert.ToString(vMonday));
                         nn.Add("Tuesday", Convert.ToString(vTuesday));
@@ -1149,8 +1149,8 @@ namespace RSVP
                         nn.Add("OccGuestFlag", Convert.ToString(vIndivOccFlag));
                         nn.Add("SendMsgFlag", Convert.ToString(vSendMsgFlag));
                         nn.Add("GuestType", Convert.ToString(vGuestType));
-                        nn.Add("RSVPTime", Convert.ToDateTime(vRSVPTime).ToString("HH:mm"));
-                        nn.Add("NewRSVPTime", Convert.ToDateTime(vRSVPTime).ToString("hh:mm tt"));
+                        nn.Add("RSVPTime", vRSVPTime.ToString("HH:mm"));
+                        nn.Add("NewRSVPTime", vRSVPTime.ToString("hh:mm tt"));
 
                         int vSch = ocRSVP.CheckRSVPSchNotification(vRSVPSchId);
                         if (vSch == 0)
@@ -1188,8 +1188,8 @@ namespace RSVP
                             }
                             if (StoreDate != Convert.ToDateTime("1900-01-01"))
                             {
-                                nn.Add("RSVPSendDate", Convert.ToDateTime(StoreDate).ToString("dd-MM-yyyy"));
-                                nn.Add("RSVPSendTime", Convert.ToDateTime(StoreDate).ToString("hh:mm tt"));
+                                nn.Add("RSVPSendDate", StoreDate.ToString("dd-MM-yyyy"));
+                                nn.Add("RSVPSendTime", StoreDate.ToString("hh:mm tt"));
                             }
                             else
                             {
@@ -1205,7 +1205,7 @@ namespace RSVP
                         }
                         if (vToDate.Date < DateTime.Now.Date)
                         {
-                            nn.Add("EditDelFlag", Convert.ToString(0));//1=edit. 0=no edit
+                            nn.Add("EditDelFlag", "0");//1=edit. 0=no edit
 
                         }
                         else
@@ -1215,11 +1215,11 @@ namespace RSVP
                                 DateTime SendTime = new DateTime(vFromDate.Year, vFromDate.Month, vFromDate.Day, vRSVPTime.Hour, vRSVPTime.Minute, 0);
                                 if (SendTime < DateTime.Now)
                                 {
-                                    nn.Add("EditDelFlag", Convert.ToString(0));//1=edit. 0=no edit
+                                    nn.Add("EditDelFlag", "0");//1=edit. 0=no edit
                                 }
                                 else
                                 {
-                                    nn.Add("EditDelFlag", Convert.ToString(1));//1=edit. 0=no edit
+                                    nn.Add("EditDelFlag", "1");//1=edit. 0=no edit
                                 }
                             }
                             else if (vSchType == 2)
@@ -1227,16 +1227,16 @@ namespace RSVP
                                 DateTime SendTime = new DateTime(vToDate.Year, vToDate.Month, vToDate.Day, vRSVPTime.Hour, vRSVPTime.Minute, 0);
                                 if (SendTime < DateTime.Now)
                                 {
-                                    nn.Add("EditDelFlag", Convert.ToString(0));//1=edit. 0=no edit
+                                    nn.Add("EditDelFlag", "0");//1=edit. 0=no edit
                                 }
                                 else
                                 {
-                                    nn.Add("EditDelFlag", Convert.ToString(1));//1=edit. 0=no edit
+                                    nn.Add("EditDelFlag", "1");//1=edit. 0=no edit
                                 }
                             }
                             else
                             {
-                                nn.Add("EditDelFlag", Convert.ToString(1));//1=edit. 0=no edit
+                                nn.Add("EditDelFlag", "1");//1=edit. 0=no edit
                             }
                         }
 
@@ -1579,7 +1579,7 @@ namespace RSVP
                                                                 string RSVPStatus1 = "";
                                                                 if (vIndivOccFlag == 1)//individual occ time
                                                                 {
-                                                                    RSVPStatus1 = ocGuest.JsonForSendNotification(vEventId, Pushresponse, Convert.ToInt32(vGuestId), "Invite", vOccId);
+                                                                    RSVPStatus1 = ocGuest.JsonForSendNotification(vEventId, Pushresponse, vGuestId, "Invite", vOccId);
                                                                     if (RSVPStatus1 == null)
                                                                     {
                                                                         if (ocGuest.ErrorFlag)
@@ -1590,7 +1590,7 @@ namespace RSVP
                                                                 }
                                                                 else
                                                                 {
-                                                                    RSVPStatus1 = ocGuest.JsonForSendNotification(vEventId, Pushresponse, Convert.ToInt32(vGuestId), "Reminder", 0);
+                                                                    RSVPStatus1 = ocGuest.JsonForSendNotification(vEventId, Pushresponse, vGuestId, "Reminder", 0);
                                                                     if (RSVPStatus1 == null)
                                                                     {
                                                                         if (ocGuest.ErrorFlag)
@@ -1803,7 +1803,7 @@ namespace RSVP
                                                         vUserToken = Convert.ToString(dr4["UserToken"]);
                                                         if (vUserToken != string.Empty)
                                                         {
-                                                            RSVPStatus = ocGuest.JsonForSendNotification(vEventId, Pushresponse, Convert.ToInt32(vGuestId),"Invite",0);
+                                                            RSVPStatus = ocGuest.JsonForSendNotification(vEventId, Pushresponse, vGuestId,"Invite",0);
                                                             if (RSVPStatus == null)
                                                             {
                                                                 if (ocGuest.ErrorFlag)
@@ -1990,11 +1990,11 @@ namespace RSVP
                         RSVPNode.AppendChild(vSchTypeNode);
 
                         XmlElement vFromDateNode = xdoc.CreateElement("FromDate");
-                        vFromDateNode.InnerText = Convert.ToDateTime(vFromDate).ToString("dd-MM-yyyy");
+                        vFromDateNode.InnerText = vFromDate.ToString("dd-MM-yyyy");
                         RSVPNode.AppendChild(vFromDateNode);
 
                         XmlElement vToDateNode = xdoc.CreateElement("ToDate");
-                        vToDateNode.InnerText = Convert.ToDateTime(vToDate).ToString("dd-MM-yyyy");
+                        vToDateNode.InnerText = vToDate.ToString("dd-MM-yyyy");
                         RSVPNode.AppendChild(vToDateNode);
 
                         XmlElement vSundayNode = xdoc.CreateElement("Sunday");
@@ -2036,13 +2036,13 @@ namespace RSVP
                         RSVPNode.AppendChild(vGuestTypeNode);
 
                         XmlElement vRSVPTimeNode = xdoc.CreateElement("RSVPTime");
-                        vRSVPTimeNode.InnerText = Convert.ToDateTime(vRSVPTime).ToString("HH:mm");
+                        vRSVPTimeNode.InnerText = vRSVPTime.ToString("HH:mm");
                         RSVPNode.AppendChild(vRSVPTimeNode);
 
                         if (vToDate.Date<DateTime.Now.Date)
                         {
                             XmlElement vEditDelFlagNode = xdoc.CreateElement("EditDelFlag");
-                            vEditDelFlagNode.InnerText = Convert.ToString(0);
+                            vEditDelFlagNode.InnerText = "0";
                             RSVPNode.AppendChild(vEditDelFlagNode);
                         }
                         else
@@ -2053,13 +2053,13 @@ namespace RSVP
                                 if (SendTime < DateTime.Now)
                                 {
                                     XmlElement vEditDelFlagNode = xdoc.CreateElement("EditDelFlag");
-                                    vEditDelFlagNode.InnerText = Convert.ToString(0);
+                                    vEditDelFlagNode.InnerText = "0";
                                     RSVPNode.AppendChild(vEditDelFlagNode);
                                 }
                                 else
                                 {
                                     XmlElement vEditDelFlagNode = xdoc.CreateElement("EditDelFlag");
-                                    vEditDelFlagNode.InnerText = Convert.ToString(1);
+                                    vEditDelFlagNode.InnerText = "1";
                                     RSVPNode.AppendChild(vEditDelFlagNode);
                                 }
                             }
@@ -2069,20 +2069,20 @@ namespace RSVP
                                 if (SendTime < DateTime.Now)
                                 {
                                     XmlElement vEditDelFlagNode = xdoc.CreateElement("EditDelFlag");
-                                    vEditDelFlagNode.InnerText = Convert.ToString(0);
+                                    vEditDelFlagNode.InnerText = "0";
                                     RSVPNode.AppendChild(vEditDelFlagNode);
                                 }
                                 else
                                 {
                                     XmlElement vEditDelFlagNode = xdoc.CreateElement("EditDelFlag");
-                                    vEditDelFlagNode.InnerText = Convert.ToString(1);
+                                    vEditDelFlagNode.InnerText = "1";
                                     RSVPNode.AppendChild(vEditDelFlagNode);
                                 }
                             }
                             else
                             {
                                 XmlElement vEditDelFlagNode = xdoc.CreateElement("EditDelFlag");
-                                vEditDelFlagNode.InnerText = Convert.ToString(1);
+                                vEditDelFlagNode.InnerText = "1";
                                 RSVPNode.AppendChild(vEditDelFlagNode);
                             }
                         }
@@ -2194,11 +2194,11 @@ namespace RSVP
                         RSVPNode.AppendChild(vSchTypeNode);
 
                         XmlElement vFromDateNode = xdoc.CreateElement("FromDate");
-                        vFromDateNode.InnerText = Convert.ToDateTime(vFromDate).ToString("dd/MM/yyyy");
+                        vFromDateNode.InnerText = vFromDate.ToString("dd/MM/yyyy");
                         RSVPNode.AppendChild(vFromDateNode);
 
                         XmlElement vToDateNode = xdoc.CreateElement("ToDate");
-                        vToDateNode.InnerText = Convert.ToDateTime(vToDate).ToString("dd/MM/yyyy");
+                        vToDateNode.InnerText = vToDate.ToString("dd/MM/yyyy");
                         RSVPNode.AppendChild(vToDateNode);
 
                         XmlElement vSundayNode = xdoc.CreateElement("Sunday");
@@ -2240,13 +2240,13 @@ namespace RSVP
                         RSVPNode.AppendChild(vGuestTypeNode);
 
                         XmlElement vRSVPTimeNode = xdoc.CreateElement("RSVPTime");
-                        vRSVPTimeNode.InnerText = Convert.ToDateTime(vRSVPTime).ToString("HH:mm");
+                        vRSVPTimeNode.InnerText = vRSVPTime.ToString("HH:mm");
                         RSVPNode.AppendChild(vRSVPTimeNode);
 
                         if (vToDate.Date < DateTime.Now.Date)
                         {
                             XmlElement vEditDelFlagNode = xdoc.CreateElement("EditDelFlag");
-                            vEditDelFlagNode.InnerText = Convert.ToString(0);
+                            vEditDelFlagNode.InnerText = "0";
                             RSVPNode.AppendChild(vEditDelFlagNode);
                         }
                         else
@@ -2257,13 +2257,13 @@ namespace RSVP
                                 if (SendTime < DateTime.Now)
                                 {
                                     XmlElement vEditDelFlagNode = xdoc.CreateElement("EditDelFlag");
-                                    vEditDelFlagNode.InnerText = Convert.ToString(0);
+                                    vEditDelFlagNode.InnerText = "0";
                                     RSVPNode.AppendChild(vEditDelFlagNode);
                                 }
                                 else
                                 {
                                     XmlElement vEditDelFlagNode = xdoc.CreateElement("EditDelFlag");
-                                    vEditDelFlagNode.InnerText = Convert.ToString(1);
+                                    vEditDelFlagNode.InnerText = "1";
                                     RSVPNode.AppendChild(vEditDelFlagNode);
                                 }
                             }
@@ -2273,20 +2273,20 @@ namespace RSVP
                                 if (SendTime < DateTime.Now)
                                 {
                                     XmlElement vEditDelFlagNode = xdoc.CreateElement("EditDelFlag");
-                                    vEditDelFlagNode.InnerText = Convert.ToString(0);
+                                    vEditDelFlagNode.InnerText = "0";
                                     RSVPNode.AppendChild(vEditDelFlagNode);
                                 }
                                 else
                                 {
                                     XmlElement vEditDelFlagNode = xdoc.CreateElement("EditDelFlag");
-                                    vEditDelFlagNode.InnerText = Convert.ToString(1);
+                                    vEditDelFlagNode.InnerText = "1";
                                     RSVPNode.AppendChild(vEditDelFlagNode);
                                 }
                             }
                             else
                             {
                                 XmlElement vEditDelFlagNode = xdoc.CreateElement("EditDelFlag");
-                                vEditDelFlagNode.InnerText = Convert.ToString(1);
+                                vEditDelFlagNode.InnerText = "1";
                                 RSVPNode.AppendChild(vEditDelFlagNode);
                             }
                         }
