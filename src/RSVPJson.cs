@@ -199,8 +199,7 @@ namespace RSVP
                 {
                     throw new Exception(ocRSVP.ErrorLog);
                 }
-                string vText = Convert.ToString("");
-                vText = vText.Replace("\n", "<br>");
+                string vText = string.Empty;
                 DataTable ldBrideGroom = ocRSVP.GetEventBrideGroom(vEventId);
                 if (ldBrideGroom == null)
                 {
@@ -482,8 +481,7 @@ namespace RSVP
                         }
                         else
                         {
-                            int vIsNew = 0;
-                            vIsNew = 3;//event template type.3=for rsvp event template,. 4=for rsvp schedule template
+                            int vIsNew = 3;//event template type.3=for rsvp event template,. 4=for rsvp schedule template
                             int StoreTempId = ocRSVP.StoreRSVPEventTempId(vEventId, vRSVPTemplate, vUserId, vFlag, vIsNew);
                             if (StoreTempId == 0)
                             {
@@ -758,8 +756,7 @@ namespace RSVP
                                         }
                                     }
                                   
-                                        string vMessage = string.Empty;                                       
-                                        vMessage = vGuestText;
+                                        string vMessage = vGuestText;
                                         if (vTempType == 1)
                                         {
                                             Int32 vCompCount = ocRSVP.GetGuestCompCount(vGuestId, vOccId);
@@ -904,24 +901,20 @@ namespace RSVP
                                         {
                                             throw new Exception(ocGuest.ErrorLog);
                                         }
-                                        string vFirstName = string.Empty;
-                                        string vLastName = string.Empty;
                                         string vEmail = string.Empty;
                                         foreach (DataRow dr in ldE.Rows)
                                         {
-                                            vFirstName = Convert.ToString(dr["FirstName"]);
-                                            vLastName = Convert.ToString(dr["LastName"]);
                                             vEmail = Convert.ToString(dr["Email"]);
                                         }
                                         if (vEmail != "")
                                         {
                                             if (vIndivOccFlag == "1")//sending individual occurance
                                             {
-                                                bool Flagmail = ocGuest.MailRSVP(vEmail, "Invite", vMessage);
+                                                ocGuest.MailRSVP(vEmail, "Invite", vMessage);
                                             }
                                             else
                                             {
-                                                bool Flagmail = ocGuest.MailRSVP(vEmail, "Reminder", vMessage);
+                                                ocGuest.MailRSVP(vEmail, "Reminder", vMessage);
                                             }
                                         }
                                 }
@@ -1081,8 +1074,7 @@ namespace RSVP
                 RSVPReturn.Add("RSVP", RSVPs);
                 RSVPReturn.Add("Template", ldTemp);
 
-                String vJson = giveJson(RSVPReturn); ;
-                return vJson;
+                return giveJson(RSVPReturn);
             }
             catch (Exception ex)
             {
@@ -1273,8 +1265,7 @@ namespace RSVP
                 }
                 RSVPReturn.Add("RSVP", RSVPs);
               
-                String vJson = giveJson(RSVPReturn); ;
-                return vJson;
+                return giveJson(RSVPReturn);
             }
             catch (Exception ex)
             {
@@ -1507,8 +1498,7 @@ namespace RSVP
                                                             throw new Exception(ocRSVP.ErrorLog);
                                                         }
                                                     }
-                                                    string vMessage1 = string.Empty;
-                                                    vMessage1 = vGuestMessage;
+                                                    string vMessage1 = vGuestMessage;
                                                     if (vTempType == 1)
                                                     {
 
@@ -1654,24 +1644,20 @@ namespace RSVP
                                                     {
                                                         throw new Exception(ocGuest.ErrorLog);
                                                     }
-                                                    string vFirstName = string.Empty;
-                                                    string vLastName = string.Empty;
                                                     string vEmail = string.Empty;
                                                     foreach (DataRow dr5 in ldE.Rows)
                                                     {
-                                                        vFirstName = Convert.ToString(dr5["FirstName"]);
-                                                        vLastName = Convert.ToString(dr5["LastName"]);
                                                         vEmail = Convert.ToString(dr5["Email"]);
                                                     }
                                                     if (vEmail != "")
                                                     {
                                                         if (vIndivOccFlag == 1)//individual occ time
                                                         {
-                                                            bool Flagmail = ocGuest.MailRSVP(vEmail, "Invite", vMessage1);
+                                                            ocGuest.MailRSVP(vEmail, "Invite", vMessage1);
                                                         }
                                                         else
                                                         {
-                                                            bool Flagmail = ocGuest.MailRSVP(vEmail, "Reminder", vMessage1);
+                                                            ocGuest.MailRSVP(vEmail, "Reminder", vMessage1);
                                                         }
                                                     }
                                             }
@@ -1844,24 +1830,20 @@ namespace RSVP
                                                 {
                                                     throw new Exception(ocGuest.ErrorLog);
                                                 }
-                                                string vFirstName = string.Empty;
-                                                string vLastName = string.Empty;
                                                 string vEmail = string.Empty;
                                                 foreach (DataRow dr3 in ldE.Rows)
                                                 {
-                                                    vFirstName = Convert.ToString(dr3["FirstName"]);
-                                                    vLastName = Convert.ToString(dr3["LastName"]);
                                                     vEmail = Convert.ToString(dr3["Email"]);
                                                 }
                                                 if (vEmail != "")
                                                 {
                                                     if (vIndivOccFlag == 1)//individual occ time
                                                     {
-                                                        bool Flagmail = ocGuest.MailRSVP(vEmail, "Invite", vGuestMessage);
+                                                        ocGuest.MailRSVP(vEmail, "Invite", vGuestMessage);
                                                     }
                                                     else//reminder occ time
                                                     {
-                                                        bool Flagmail = ocGuest.MailRSVP(vEmail, "Reminder", vGuestMessage);
+                                                        ocGuest.MailRSVP(vEmail, "Reminder", vGuestMessage);
                                                     }
                                                 }
                                             }
