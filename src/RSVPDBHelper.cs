@@ -739,9 +739,9 @@ namespace RSVP
                 param[0] = new SqlParameter("@UserId", SqlDbType.BigInt);
                 param[0].Value = vUserId;
 
-                int notigstatus = Convert.ToInt32(ocSql.ExecuteScalar(ocSql.connString(), CommandType.StoredProcedure, SPName, param));
+                int vNotiStatus = Convert.ToInt32(ocSql.ExecuteScalar(ocSql.connString(), CommandType.StoredProcedure, SPName, param));
 
-                return notigstatus;
+                return vNotiStatus;
             }
             catch (Exception e)
             {

@@ -108,7 +108,7 @@ namespace RSVP
                 {
                     throw new Exception(ocRSVP.ErrorLog);
                 }
-                List<Dictionary<string, object>> Playerdetail = new List<Dictionary<string, object>>();
+                List<Dictionary<string, object>> RSVPs = new List<Dictionary<string, object>>();
                 Dictionary<string, object> nn;
                 foreach (DataRow dr in ldGuestTemp.Rows)
                 {
@@ -132,10 +132,10 @@ namespace RSVP
                     String strFormatedDate = HumanisedDate(NSendTime);
                     nn.Add("NewSendDate", strFormatedDate);                    
                     nn.Add("NewSendTime", NSendTime.ToString("hh:mm tt"));
-                    Playerdetail.Add(nn);
+                    RSVPs.Add(nn);
                 }
                 var TemplateReturn = new Dictionary<string, Object>();
-                TemplateReturn.Add("RSVP", Playerdetail);
+                TemplateReturn.Add("RSVP", RSVPs);
                 return giveJson(TemplateReturn);
             }
             catch(Exception ex)
@@ -481,8 +481,8 @@ namespace RSVP
                         }
                         else
                         {
-                            int vIsNew = 3;//event template type.3=for rsvp event template,. 4=for rsvp schedule template
-                            int StoreTempId = ocRSVP.StoreRSVPEventTempId(vEventId, vRSVPTemplate, vUserId, vFlag, vIsNew);
+                            int vTemplateType = 3;//event template type.3=for rsvp event template,. 4=for rsvp schedule template
+                            int StoreTempId = ocRSVP.StoreRSVPEventTempId(vEventId, vRSVPTemplate, vUserId, vFlag, vTemplateType);
                             if (StoreTempId == 0)
                             {
                                 throw new Exception(ocRSVP.ErrorLog);
@@ -593,18 +593,18 @@ namespace RSVP
                 DateTime vFromDateS = ocCommon.StoreDate(vFromDate);
                 DateTime vToDateS = ocCommon.StoreDate(vToDate);
                 DateTime vTimeS = ocCommon.StoreTime(vTime);
-                int vIsNew = 0;
+                int vTemplateType = 0;
                 if (vSelecttemplate_id == 0)
                 {
                     if (vFlag == 1)
                     {
-                        vIsNew = 3;//event template type.3=for rsvp event template,. 4=for rsvp schedule template                        
+                        vTemplateType = 3;//event template type.3=for rsvp event template,. 4=for rsvp schedule template                        
                     }
                     if (vFlag == 2)
                     {
-                        vIsNew = 4;//event template type.3=for rsvp event template,. 4=for rsvp schedule template                        
+                        vTemplateType = 4;//event template type.3=for rsvp event template,. 4=for rsvp schedule template                        
                     }
-                    vSelecttemplate_id = ocRSVP.StoreRSVPEventTempId(vEventId, vSelecttemaplate_text, vUserId, vFlag, vIsNew);
+                    vSelecttemplate_id = ocRSVP.StoreRSVPEventTempId(vEventId, vSelecttemaplate_text, vUserId, vFlag, vTemplateType);
 
                     if (vSelecttemplate_id == 0)
                     {
@@ -816,12 +816,12 @@ namespace RSVP
                                                     vTransDetails.Add("Message", vMessage);
                                                     loopflag = true;
                                                 }
-                                                string Pushresponse = giveJson(vTransDetails);   
-                                                string RSVPStatus="";
+                                                string vMessageJson = giveJson(vTransDetails);   
+                                                string vPayload="";
                                                 if (vIndivOccFlag == "1")//sending individual occurance
                                                 {
-                                                    RSVPStatus = ocGuest.JsonForSendNotification(vEventId, Pushresponse, vGuestId, "Invite", vOccId);
-                                                    if (RSVPStatus == null)
+                                                    vPayload = ocGuest.JsonForSendNotification(vEventId, vMessageJson, vGuestId, "Invite", vOccId);
+                                                    if (vPayload == null)
                                                     {
                                                         if (ocGuest.ErrorFlag)
                                                         {
@@ -831,8 +831,8 @@ namespace RSVP
                                                 }
                                                 else
                                                 {
-                                                    RSVPStatus = ocGuest.JsonForSendNotification(vEventId, Pushresponse, vGuestId, "Reminder", 0);
-                                                    if (RSVPStatus == null)
+                                                    vPayload = ocGuest.JsonForSendNotification(vEventId, vMessageJson, vGuestId, "Reminder", 0);
+                                                    if (vPayload == null)
                                                     {
                                                         if (ocGuest.ErrorFlag)
                                                         {
@@ -852,7 +852,7 @@ namespace RSVP
                                                             {
                                                                 if (vStatusE == 0)
                                                                 {
-                                                                    bool SendPushNotification = ocGuest.SendNotification(vUserToken, "Invite", RSVPStatus,vPath);
+                                                                    bool SendPushNotification = ocGuest.SendNotification(vUserToken, "Invite", vPayload,vPath);
                                                                     if (SendPushNotification == false)
                                                                     {
                                                                         if (ocGuest.ErrorFlag)
@@ -864,7 +864,7 @@ namespace RSVP
                                                             }
                                                             else
                                                             {
-                                                                bool SendPushNotification = ocGuest.SendNotification(vUserToken, "Invite", RSVPStatus,vPath);
+                                                                bool SendPushNotification = ocGuest.SendNotification(vUserToken, "Invite", vPayload,vPath);
                                                                 if (SendPushNotification == false)
                                                                 {
                                                                     if (ocGuest.ErrorFlag)
@@ -876,7 +876,7 @@ namespace RSVP
                                                         }
                                                         else//sending reminder
                                                         {
-                                                            bool SendPushNotification = ocGuest.SendNotification(vUserToken, "Reminder", RSVPStatus,vPath);
+                                                            bool SendPushNotification = ocGuest.SendNotification(vUserToken, "Reminder", vPayload,vPath);
                                                             if (SendPushNotification == false)
                                                             {
                                                                 if (ocGuest.ErrorFlag)
@@ -1562,15 +1562,15 @@ namespace RSVP
                                                                 vTransDetails.Add("Message", vMessage1);
                                                                 loopflag = true;
                                                             }
-                                                            string Pushresponse = giveJson(vTransDetails);
+                                                            string vMessageJson = giveJson(vTransDetails);
 
                                                             if (vUserToken != string.Empty)
                                                             {
-                                                                string RSVPStatus1 = "";
+                                                                string vPayload = "";
                                                                 if (vIndivOccFlag == 1)//individual occ time
                                                                 {
-                                                                    RSVPStatus1 = ocGuest.JsonForSendNotification(vEventId, Pushresponse, vGuestId, "Invite", vOccId);
-                                                                    if (RSVPStatus1 == null)
+                                                                    vPayload = ocGuest.JsonForSendNotification(vEventId, vMessageJson, vGuestId, "Invite", vOccId);
+                                                                    if (vPayload == null)
                                                                     {
                                                                         if (ocGuest.ErrorFlag)
                                                                         {
@@ -1580,8 +1580,8 @@ namespace RSVP
                                                                 }
                                                                 else
                                                                 {
-                                                                    RSVPStatus1 = ocGuest.JsonForSendNotification(vEventId, Pushresponse, vGuestId, "Reminder", 0);
-                                                                    if (RSVPStatus1 == null)
+                                                                    vPayload = ocGuest.JsonForSendNotification(vEventId, vMessageJson, vGuestId, "Reminder", 0);
+                                                                    if (vPayload == null)
                                                                     {
                                                                         if (ocGuest.ErrorFlag)
                                                                         {
@@ -1598,7 +1598,7 @@ namespace RSVP
                                                                         {
                                                                             if (vStatus == 0)
                                                                             {
-                                                                                bool SendPushNotification = ocGuest.SendNotification(vUserToken, "Invite", RSVPStatus1, vPath);
+                                                                                bool SendPushNotification = ocGuest.SendNotification(vUserToken, "Invite", vPayload, vPath);
                                                                                 if (SendPushNotification == false)
                                                                                 {
                                                                                     if (ocGuest.ErrorFlag)
@@ -1610,7 +1610,7 @@ namespace RSVP
                                                                         }
                                                                         else
                                                                         {
-                                                                            bool SendPushNotification = ocGuest.SendNotification(vUserToken, "Invite", RSVPStatus1, vPath);
+                                                                            bool SendPushNotification = ocGuest.SendNotification(vUserToken, "Invite", vPayload, vPath);
                                                                             if (SendPushNotification == false)
                                                                             {
                                                                                 if (ocGuest.ErrorFlag)
@@ -1622,7 +1622,7 @@ namespace RSVP
                                                                     }
                                                                     else
                                                                     {
-                                                                        bool SendPushNotification = ocGuest.SendNotification(vUserToken, "Reminder", RSVPStatus1, vPath);
+                                                                        bool SendPushNotification = ocGuest.SendNotification(vUserToken, "Reminder", vPayload, vPath);
                                                                         if (SendPushNotification == false)
                                                                         {
                                                                             if (ocGuest.ErrorFlag)
@@ -1780,17 +1780,17 @@ namespace RSVP
                                                         throw new Exception(ocRSVP.ErrorLog);
                                                     }
                                                     String vUserToken = string.Empty;
-                                                    String RSVPStatus = string.Empty;
+                                                    String vPayload = string.Empty;
                                                     var vTransDetails = new Dictionary<string, object>();
                                                     vTransDetails.Add("Message", vGuestMessage);
-                                                    string Pushresponse = giveJson(vTransDetails);
+                                                    string vMessageJson = giveJson(vTransDetails);
                                                     foreach (DataRow dr4 in ldToken.Rows)
                                                     {
                                                         vUserToken = Convert.ToString(dr4["UserToken"]);
                                                         if (vUserToken != string.Empty)
                                                         {
-                                                            RSVPStatus = ocGuest.JsonForSendNotification(vEventId, Pushresponse, vGuestId,"Invite",0);
-                                                            if (RSVPStatus == null)
+                                                            vPayload = ocGuest.JsonForSendNotification(vEventId, vMessageJson, vGuestId,"Invite",0);
+                                                            if (vPayload == null)
                                                             {
                                                                 if (ocGuest.ErrorFlag)
                                                                 {
@@ -1801,7 +1801,7 @@ namespace RSVP
                                                             {
                                                                 if (vIndivOccFlag == 1)//individual occ time
                                                                 {
-                                                                    bool SendPushNotification = ocGuest.SendNotification(vUserToken, "Invite", RSVPStatus,vPath);
+                                                                    bool SendPushNotification = ocGuest.SendNotification(vUserToken, "Invite", vPayload,vPath);
                                                                     if (SendPushNotification == false)
                                                                     {
                                                                         if (ocGuest.ErrorFlag)
@@ -1812,7 +1812,7 @@ namespace RSVP
                                                                 }
                                                                 else//reminder time
                                                                 {
-                                                                    bool SendPushNotification = ocGuest.SendNotification(vUserToken, "Reminder", RSVPStatus,vPath);
+                                                                    bool SendPushNotification = ocGuest.SendNotification(vUserToken, "Reminder", vPayload,vPath);
                                                                     if (SendPushNotification == false)
                                                                     {
                                                                         if (ocGuest.ErrorFlag)
@@ -1991,9 +1991,9 @@ namespace RSVP
                         vTuesdayNode.InnerText = Convert.ToString(vTuesday);
                         RSVPNode.AppendChild(vTuesdayNode);
 
-                        XmlElement vWednesdayeNode = xdoc.CreateElement("Wednesday");
-                        vWednesdayeNode.InnerText = Convert.ToString(vWednesday);
-                        RSVPNode.AppendChild(vWednesdayeNode);
+                        XmlElement vWednesdayNode = xdoc.CreateElement("Wednesday");
+                        vWednesdayNode.InnerText = Convert.ToString(vWednesday);
+                        RSVPNode.AppendChild(vWednesdayNode);
 
                         XmlElement vThursdayNode = xdoc.CreateElement("Thursday");
                         vThursdayNode.InnerText = Convert.ToString(vThursday);
@@ -2195,9 +2195,9 @@ namespace RSVP
                         vTuesdayNode.InnerText = Convert.ToString(vTuesday);
                         RSVPNode.AppendChild(vTuesdayNode);
 
-                        XmlElement vWednesdayeNode = xdoc.CreateElement("Wednesday");
-                        vWednesdayeNode.InnerText = Convert.ToString(vWednesday);
-                        RSVPNode.AppendChild(vWednesdayeNode);
+                        XmlElement vWednesdayNode = xdoc.CreateElement("Wednesday");
+                        vWednesdayNode.InnerText = Convert.ToString(vWednesday);
+                        RSVPNode.AppendChild(vWednesdayNode);
 
                         XmlElement vThursdayNode = xdoc.CreateElement("Thursday");
                         vThursdayNode.InnerText = Convert.ToString(vThursday);
